@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AnonSpawnManager : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class KillInSeconds : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
