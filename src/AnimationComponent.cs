@@ -65,14 +65,6 @@ public enum AnimationComponentType
     spawnObject
 }
 [System.Serializable]
-public enum DamageCategory
-{
-    light,
-    medium,
-    heavy,
-
-}
-[System.Serializable]
 public enum Precondition
 {
     any,

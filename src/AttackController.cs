@@ -381,7 +381,7 @@ public class AttackController : MonoBehaviour, IControllable
         };
 
         // Passing the shared list skips targets this attack already struck.
-        var l = KickHitbox.Strike(attackData, hits);
+        var l = this.Strike(KickHitbox, attackData, hits);
         if (l > 0)
         {
             var delta = attackData.StruckWeight - pc.Health.weight;

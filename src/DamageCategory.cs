@@ -4,7 +4,8 @@ public enum DamageCategory
 {
     light,
     medium,
-    heavy
+    heavy,
+    poke
 }
 
 public static class DamageCategoryExtentions

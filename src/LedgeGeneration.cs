@@ -10,7 +10,7 @@ public class LedgeGeneration : MonoBehaviour
     /// <summary>
     /// Must be assigned before Generate, because IsExluded calls Contains on it.
     /// </summary>
-    internal HashSet<TileBase> Exluded;
+    public LedgeExlusionList Exluded;
 
     public void Generate()
     {

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 public class MainMenu : MonoBehaviour
 {
     public GameObject HardButton;
+    public GameObject OptionsScreen;
 
     public Toggle Stage1;
     public Toggle Stage2;
@@ -57,6 +58,6 @@ public class MainMenu : MonoBehaviour
 
     public void Options()
     {
-
+        OptionsScreen.SetActive(true);
     }
 }

@@ -1,0 +1,106 @@
+// The host's frame loop: reads what the player does from standard input and prints what the
+// player would see once a second of game time and when the input ends.
+//   hold KEY[+KEY...] FRAMES   hold keys (KeyCode names) for that many frames
+//   wait FRAMES                run frames with no key held
+//   click NAME                 click the menu button or toggle of that name
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    static float nextReport = 1;
+
+    public static void Main()
+    {
+        Host.Setup();
+        SceneManager.LoadScene("MainMenu");
+        Frames(1);
+        string line;
+        while (!Engine.Quitting && (line = Console.ReadLine()) != null)
+        {
+            var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length < 2 || words[0].StartsWith("#"))
+            {
+                continue;
+            }
+            switch (words[0])
+            {
+                case "hold":
+                    var keys = words[1].Split('+').Select(k => Enum.Parse<KeyCode>(k)).ToList();
+                    keys.ForEach(Input.Press);
+                    Frames(int.Parse(words[2]));
+                    keys.ForEach(Input.Release);
+                    break;
+                case "wait":
+                    Frames(int.Parse(words[1]));
+                    break;
+                case "click":
+                    Click(words[1]);
+                    Frames(1);
+                    break;
+            }
+        }
+        Report();
+    }
+
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count && !Engine.Quitting; i++)
+        {
+            Engine.Frame();
+            if (Time.realtimeSinceStartup >= nextReport)
+            {
+                nextReport += 1;
+                Report();
+            }
+        }
+    }
+
+    static void Click(string name)
+    {
+        var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name);
+        var toggle = UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(t => t.name == name);
+        if (button)
+        {
+            button.onClick.Invoke();
+        }
+        else if (toggle)
+        {
+            toggle.isOn = !toggle.isOn;
+        }
+        else
+        {
+            Console.WriteLine("no button or toggle named " + name);
+        }
+    }
+
+    static void Report()
+    {
+        var report = $"[{Time.realtimeSinceStartup,5:0.0}s] {SceneManager.GetActiveScene().name}";
+        var player = UnityEngine.Object.FindObjectOfType<PlatformingController>();
+        if (player)
+        {
+            var p = player.transform.position;
+            var state = player.KO ? "KO" : player.LedgeGrabDuration > 0 ? "ledge" : player.Flinching ? "hurt" : !player.Grounded ? "air" : player.Crouching ? "crouch" : Mathf.Abs(player.HMomentum) > 0.1f ? "run" : "idle";
+            report += $" player ({p.x:0.0}, {p.y:0.0}) {state} hp {player.Health.HPLeft}/{player.Health.MaxHP} mana {player.GetComponent<Mana>().Left} money {MoneyCounter.Held}";
+        }
+        foreach (var enemy in UnityEngine.Object.FindObjectsOfType<MobileEnemy>())
+        {
+            report += $" | {enemy.name} hp {enemy.Health.HPLeft}";
+        }
+        foreach (var line in UnityEngine.Object.FindObjectsOfType<DialogueUI>().Where(d => d.CurrentLine != null))
+        {
+            report += $" | says \"{line.CurrentLine}\"";
+        }
+        foreach (var bubble in UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Where(t => t.name == "Speech Bubble"))
+        {
+            report += $" | bubble \"{bubble.text}\"";
+        }
+        Console.WriteLine(report);
+    }
+}
