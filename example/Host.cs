@@ -246,8 +246,8 @@ public static class Host
         attacks.BackRoll = Pattern(Frames("Roll", 24, new AnimationComponent { startFrame = 0, activeFrames = 16, type = AnimationComponentType.iFrames }, Force(0, -4, 0, 0)));
         attacks.NeutralAttack.NeutralCancel = attacks.ForwardAttack;
         attacks.HitConfirmationSound = attacks.SweepSound = attacks.ParrySound = attacks.BlockSound = hit;
-        var kick = Obj("Kick Hitbox", go.transform, x - 0.6f, y);
-        attacks.KickHitbox = Box(kick, 0.8f, 0.6f, null, true);
+        var kick = Obj("Kick Hitbox", go.transform, x - 0.7f, y);
+        attacks.KickHitbox = Box(kick, 1, 0.6f, null, true);
         attacks.Projectile = Axe();
         var animator = go.AddComponent<PlatformingAnimator>();
         animator.JumpClip = Engine.Prefab("Jump Dust");
@@ -368,7 +368,7 @@ public static class Host
         theme.clip = Silent("theme", 30);
 
         var dialogue = Obj("Dialogue");
-        dialogue.AddComponent<DialogueRunner>();
+        dialogue.AddComponent<DialogueRunner>().AddScript(new TextAsset(Yarn));
         var lines = dialogue.AddComponent<DialogueUI>();
         lines.Text = Text<TextMeshProUGUI>("Line", dialogue.transform);
         Obj("SpeechBubbler").AddComponent<SpeechBubbler>();

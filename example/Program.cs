@@ -89,9 +89,9 @@ public static class Program
             var state = player.KO ? "KO" : player.LedgeGrabDuration > 0 ? "ledge" : player.Flinching ? "hurt" : !player.Grounded ? "air" : player.Crouching ? "crouch" : Mathf.Abs(player.HMomentum) > 0.1f ? "run" : "idle";
             report += $" player ({p.x:0.0}, {p.y:0.0}) {state} hp {player.Health.HPLeft}/{player.Health.MaxHP} mana {player.GetComponent<Mana>().Left} money {MoneyCounter.Held}";
         }
-        foreach (var enemy in UnityEngine.Object.FindObjectsOfType<MobileEnemy>())
+        foreach (var health in UnityEngine.Object.FindObjectsOfType<Health>().Where(h => h.gameObject != player?.gameObject))
         {
-            report += $" | {enemy.name} hp {enemy.Health.HPLeft}";
+            report += $" | {health.name} hp {health.HPLeft}";
         }
         foreach (var line in UnityEngine.Object.FindObjectsOfType<DialogueUI>().Where(d => d.CurrentLine != null))
         {

@@ -50,7 +50,7 @@ public class DialogueUI : MonoBehaviour, IDialogueView
         var player = FindObjectOfType<PlatformingController>();
         if (player)
         {
-            player.Disable = Mathf.Max(player.Disable, 0.1f);
+            player.Disable = Mathf.Max(player.Disable, 0.2f);
         }
 
         if (Input.anyKeyDown && readyAt < Time.realtimeSinceStartup)

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Each test gets a fresh scene: the engine reset, the host's layer table and scenes, its own
+/// prefs file and a seeded Random.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected GameTest()
+    {
+        PlayerPrefs.Path = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".prefs");
+        Host.Setup();
+        MoneyCounter.Held = 0;
+        UnityEngine.Random.InitState(7);
+    }
+
+    public void Dispose()
+    {
+        File.Delete(PlayerPrefs.Path);
+    }
+
+    /// <summary>
+    /// Loads the example's level and returns its player, started.
+    /// </summary>
+    protected static PlatformingController Level()
+    {
+        SceneManager.LoadScene("StartingArea");
+        Frames(2);
+        return UnityEngine.Object.FindObjectOfType<PlatformingController>();
+    }
+
+    protected static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Engine.Frame();
+        }
+    }
+
+    protected static void Hold(int frames, params KeyCode[] keys)
+    {
+        Array.ForEach(keys, Input.Press);
+        Frames(frames);
+        Array.ForEach(keys, Input.Release);
+    }
+}
