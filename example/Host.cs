@@ -373,9 +373,10 @@ public static class Host
         lines.Text = Text<TextMeshProUGUI>("Line", dialogue.transform);
         Obj("SpeechBubbler").AddComponent<SpeechBubbler>();
 
-        // Floor from -10 to 30 with a pit from 30 to 34, floor again to 60, a wall at 60.
-        Ground("Floor", 10, -0.5f, 40, 1);
-        Ground("Far Floor", 47, -0.5f, 26, 1);
+        // Floor from -10 to 31, a pit to 32.5, floor again to 60 with a wall there; a ramp up to
+        // 1.5 at 40 and an icy slope down from it.
+        Ground("Floor", 10.5f, -0.5f, 41, 1);
+        Ground("Far Floor", 46.25f, -0.5f, 27.5f, 1);
         Ground("Wall", 60.5f, 4, 1, 10);
         Ground("Left Wall", -10.5f, 4, 1, 10);
         Ground("Platform", 6, 1.6f, 2, 0.2f, "Semisolid");
@@ -383,27 +384,29 @@ public static class Host
         stairs.layer = LayerMask.NameToLayer("Stairs");
         stairs.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(0, 0), new Vector2(2, 1) };
         Ground("Landing", 13, 0.9f, 2, 0.2f, "Semisolid");
-        var slope = Obj("Ice Slope", null, 40, 0);
-        slope.layer = LayerMask.NameToLayer("Solid");
-        slope.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(0, 1.5f), new Vector2(4, 0) };
+        var ramp = Obj("Ramp", null, 36, 0);
+        ramp.layer = LayerMask.NameToLayer("Solid");
+        ramp.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(0, 0), new Vector2(4, 1.5f), new Vector2(8, 0) };
         var ice = Obj("Ice", null, 42, 1);
-        Box(ice, 6, 3, null, true);
+        Box(ice, 4, 3, null, true);
         ice.AddComponent<PhysicsZone>().Slippery = true;
-        Ground("Ledge Block", 20, 1.5f, 2, 2);
-        var ledge = Obj("Ledge", null, 19, 2.5f);
-        Box(ledge, 0.2f, 0.2f, "Ledges", true);
+        Ground("Ledge Block", 20, 1, 2, 2);
+        var ledge = Obj("Ledge", null, 19, 2);
+        Box(ledge, 0.8f, 0.6f, "Ledges", true);
         ledge.AddComponent<WallGrabPoint>();
 
         Box(Obj("Checkpoint", null, 25, 1), 1, 2, "Pickups", true).gameObject.AddComponent<Checkpoint>();
         Box(Obj("Soft Checkpoint", null, 28, 1), 1, 2, null, true).gameObject.AddComponent<SoftCheckpoint>();
-        Box(Obj("Pit", null, 32, -3), 4, 1, null, true).gameObject.AddComponent<SoftReset>();
+        Box(Obj("Pit", null, 31.75f, -2.5f), 3, 2, null, true).gameObject.AddComponent<SoftReset>();
 
         var crate = Obj("Crate", null, 4, 0.5f);
         Box(crate, 0.8f, 0.8f);
         crate.AddComponent<Rigidbody2D>();
         crate.AddComponent<SpriteRenderer>().sprite = Blank();
         crate.AddComponent<Animator>();
-        crate.AddComponent<Health>().MaxHP = 12;
+        var crateHealth = crate.AddComponent<Health>();
+        crateHealth.MaxHP = 12;
+        crateHealth.weight = 3;
         var smash = crate.AddComponent<Smashable>();
         smash.Coins = Coin();
         var gib = Engine.Prefab("Gib");
@@ -416,7 +419,7 @@ public static class Host
         heal.Respawn = true;
         heal.Heal = 8;
 
-        var spawner = Obj("Blob Spawner", null, 16, 0.5f).AddComponent<EnemySpawner>();
+        var spawner = Obj("Blob Spawner", null, 24, 0.5f).AddComponent<EnemySpawner>();
         spawner.Prefab = Blob();
         spawner.DeathDialogue = "BlobDeath";
         spawner.transition_map = "";

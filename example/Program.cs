@@ -14,6 +14,7 @@ using UnityEngine.UI;
 public static class Program
 {
     static float nextReport = 1;
+    static string lastLine;
 
     public static void Main()
     {
@@ -53,6 +54,12 @@ public static class Program
         for (int i = 0; i < count && !Engine.Quitting; i++)
         {
             Engine.Frame();
+            var line = UnityEngine.Object.FindObjectOfType<DialogueUI>()?.CurrentLine;
+            if (line != lastLine && line != null)
+            {
+                Console.WriteLine($"[{Time.realtimeSinceStartup,5:0.0}s] says \"{line}\"");
+            }
+            lastLine = line;
             if (Time.realtimeSinceStartup >= nextReport)
             {
                 nextReport += 1;
@@ -86,16 +93,12 @@ public static class Program
         if (player)
         {
             var p = player.transform.position;
-            var state = player.KO ? "KO" : player.LedgeGrabDuration > 0 ? "ledge" : player.Flinching ? "hurt" : !player.Grounded ? "air" : player.Crouching ? "crouch" : Mathf.Abs(player.HMomentum) > 0.1f ? "run" : "idle";
+            var state = player.KO ? "KO" : player.Sliding ? "slide" : player.LedgeGrabDuration > 0 ? "ledge" : player.Flinching ? "hurt" : !player.Grounded ? "air" : player.Crouching ? "crouch" : Mathf.Abs(player.HMomentum) > 0.1f ? "run" : "idle";
             report += $" player ({p.x:0.0}, {p.y:0.0}) {state} hp {player.Health.HPLeft}/{player.Health.MaxHP} mana {player.GetComponent<Mana>().Left} money {MoneyCounter.Held}";
         }
         foreach (var health in UnityEngine.Object.FindObjectsOfType<Health>().Where(h => h.gameObject != player?.gameObject))
         {
             report += $" | {health.name} hp {health.HPLeft}";
-        }
-        foreach (var line in UnityEngine.Object.FindObjectsOfType<DialogueUI>().Where(d => d.CurrentLine != null))
-        {
-            report += $" | says \"{line.CurrentLine}\"";
         }
         foreach (var bubble in UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Where(t => t.name == "Speech Bubble"))
         {

@@ -51,6 +51,7 @@ public class DialogueUI : MonoBehaviour, IDialogueView
         if (player)
         {
             player.Disable = Mathf.Max(player.Disable, 0.2f);
+            player.HMomentum = 0;
         }
 
         if (Input.anyKeyDown && readyAt < Time.realtimeSinceStartup)
