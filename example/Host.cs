@@ -12,7 +12,7 @@ using Yarn.Unity;
 
 public static class Host
 {
-    public static readonly string[] Layers = { "Solid", "Semisolid", "Stairs", "Ledges", "Interactable", "Pickups", "Player", "Audio", "PhysicsTriggers", "BodyPush", "AIStop" };
+    public static readonly string[] Layers = { "Solid", "Semisolid", "Stairs", "Ledges", "Interactable", "Pickups", "Player", "Audio", "PhysicsTriggers", "BodyPush", "AIStop", "PlayerAttack" };
     public static readonly string[] Stages = { "StartingArea", "SlideStart", "Exploraforest" };
 
     public const string Yarn = "title: Sage\n---\nSage: The blob ahead hates visitors.\nSage: Press attack to strike it.\n===\ntitle: BlobDeath\n---\nThe blob melts away.\n===\n";
@@ -43,11 +43,13 @@ public static class Host
         }
     }
 
-    // Pickups and the player's triggers meet only the player; a body push meets only another.
+    // Pickups and the player's triggers meet only the player, the player's thrown attacks only
+    // what is not the player; a body push meets only another.
     static bool Touches(int a, int b)
     {
         string name = LayerMask.LayerToName(a), other = LayerMask.LayerToName(b);
         if (name == "Pickups") return other == "Player";
+        if (name == "PlayerAttack") return other == "Default";
         if (name == "BodyPush") return other == "BodyPush";
         return name == "Player" || name == "Default";
     }
@@ -269,7 +271,7 @@ public static class Host
         axe.AddComponent<SpriteRenderer>().sprite = Blank();
         axe.AddComponent<Projectile>().Direction = new Vector2(-8, 3);
         var hitbox = axe.AddComponent<PassiveHitbox>();
-        hitbox.Collider = Box(axe, 0.4f, 0.4f, null, true);
+        hitbox.Collider = Box(axe, 0.4f, 0.4f, "PlayerAttack", true);
         hitbox.startActive = true;
         hitbox.damage = 4;
         hitbox.KnocksForward = true;

@@ -17,7 +17,7 @@ public class HeartDisplay : MonoBehaviour, IResourceDisplay
     {
         if (hearts < Hearts.Count)
         {
-            for (int i = Hearts.Count - 1; i > hearts; i--)
+            for (int i = Hearts.Count - 1; i >= hearts && i > 0; i--)
             {
                 Destroy(Hearts[i].gameObject);
                 Hearts.RemoveAt(i);

@@ -56,7 +56,7 @@ public class LedgeGeneration : MonoBehaviour
     bool IsExluded(Vector3Int spot)
     {
         var tile = Terrain.GetTile(spot);
-        if (tile == null)
+        if (tile == null && SemiSolid)
         {
             // A Terrain tile takes precedence, and SemiSolid is only consulted where Terrain is
             // empty.

@@ -111,10 +111,6 @@ public class Mobile : MonoBehaviour
     protected void FixedUpdate()
     {
         float dt = Time.fixedDeltaTime;
-        if (!Suspend)
-        {
-            VMomentum -= Gravity * dt;
-        }
         var size = Size;
         var cast = size - Vector2.one * (2 * Skin);
         var start = Center;
@@ -133,6 +129,12 @@ public class Mobile : MonoBehaviour
         if (zone)
         {
             move += zone.Push * dt;
+        }
+        // Gravity acts after the step is taken, so the body moves by the momentum its controller
+        // left (PlatformingController's fall cap holds).
+        if (!Suspend)
+        {
+            VMomentum -= Gravity * dt;
         }
 
         // Sideways along the ground while standing on it, sliding up or down walkable surfaces met

@@ -242,6 +242,7 @@ namespace UnityEngine
                 }
             }
             var added = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.Defaults(added);
             Attach(added);
             if (added is MonoBehaviour mb)
             {
@@ -373,7 +374,9 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject
         {
-            return (T)Activator.CreateInstance(typeof(T), true);
+            var created = (T)Activator.CreateInstance(typeof(T), true);
+            Cloner.Defaults(created);
+            return created;
         }
     }
 

@@ -124,6 +124,32 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// As the engine's serializer does for a new component or asset: serialized strings, arrays,
+        /// lists and plain serializable classes left null start empty.
+        /// </summary>
+        internal static void Defaults(object o, int depth = 0)
+        {
+            for (var t = o.GetType(); !Stop(t) && t.Assembly != typeof(Object).Assembly && depth < 7; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var ft = f.FieldType;
+                    if (f.IsInitOnly || f.IsNotSerialized || !Serializable(ft) || typeof(Object).IsAssignableFrom(ft) || ft.IsValueType
+                        || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null)
+                    {
+                        continue;
+                    }
+                    var value = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft, true);
+                    if (!ft.IsArray && !(value is IList) && !(value is string))
+                    {
+                        Defaults(value, depth + 1);
+                    }
+                    f.SetValue(o, value);
+                }
+            }
+        }
+
         static bool Serializable(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))

@@ -77,8 +77,9 @@ namespace UnityEngine
         /// </summary>
         public int Cast(Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity)
         {
+            // Without a filter the cast sees the layers its own layer collides with.
             ((BoxCollider2D)this).Box(out var c, out var h);
-            var hits = Physics2D.Query(c, h, direction, distance, -1, this);
+            var hits = Physics2D.Query(c, h, direction, distance, ~Physics2D.ignored[gameObject.layer], this);
             int count = Math.Min(hits.Count, results.Length);
             hits.CopyTo(0, results, 0, count);
             return count;
@@ -135,7 +136,7 @@ namespace UnityEngine
         /// </summary>
         const float Skin = 1e-4f;
 
-        static readonly int[] ignored = new int[32];
+        internal static readonly int[] ignored = new int[32];
         static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 
         public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)

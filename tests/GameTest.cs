@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Each test gets a fresh scene: the engine reset, the host's layer table and scenes, its own
-/// prefs file and a seeded Random.
+/// prefs file (difficulty unset) and a seeded Random.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -14,6 +14,7 @@ public abstract class GameTest : IDisposable
         PlayerPrefs.Path = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".prefs");
         Host.Setup();
         MoneyCounter.Held = 0;
+        Difficulty.Value = 0;
         UnityEngine.Random.InitState(7);
     }
 
