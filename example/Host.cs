@@ -381,7 +381,7 @@ public static class Host
         Ground("Far Floor", 46.25f, -0.5f, 27.5f, 1);
         Ground("Wall", 60.5f, 4, 1, 10);
         Ground("Left Wall", -10.5f, 4, 1, 10);
-        Ground("Platform", 6, 1.6f, 2, 0.2f, "Semisolid");
+        Ground("Platform", 6, 1.1f, 2, 0.2f, "Semisolid");
         var stairs = Obj("Stairs", null, 10, 0);
         stairs.layer = LayerMask.NameToLayer("Stairs");
         stairs.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(0, 0), new Vector2(2, 1) };

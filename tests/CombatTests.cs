@@ -306,17 +306,10 @@ public class CombatTests : GameTest
     public void Health_EasyDifficultyScalesMaxHP(int difficulty, float multiplier, int hp, int expected)
     {
         Level();
-        try
-        {
-            Difficulty.Value = difficulty;
-            var d = Dummy(5, hp, multiplier);
-            Frames(1);
-            Assert.Equal(expected, d.MaxHP);
-        }
-        finally
-        {
-            Difficulty.Value = 0;
-        }
+        Difficulty.Value = difficulty;
+        var d = Dummy(5, hp, multiplier);
+        Frames(1);
+        Assert.Equal(expected, d.MaxHP);
     }
 
     [Theory]

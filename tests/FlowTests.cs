@@ -8,29 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Jobs 19 to 24: scene changes, talking, menu, options, camera, sound.</summary>
-public class FlowTests : GameTest, IDisposable
+public class FlowTests : GameTest
 {
-    readonly StringWriter log = new StringWriter();
-    readonly TextWriter output = Console.Out;
-
-    public FlowTests()
-    {
-        Console.SetOut(log);
-        MyInput.LoadBindings();
-    }
-
-    // Statics the menu and options change are put back; no message may have thrown.
-    void IDisposable.Dispose()
-    {
-        Dispose();
-        PlayerPrefs.Path += ".none";
-        MyInput.LoadBindings();
-        Volume.Music = Volume.Effects = Volume.Steps = 1;
-        Console.SetOut(output);
-        output.Write(log);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
-
     static T Find<T>(string name) where T : Component
     {
         return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);

@@ -2,25 +2,36 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 /// <summary>
 /// Each test gets a fresh scene: the engine reset, the host's layer table and scenes, its own
-/// prefs file (difficulty unset) and a seeded Random.
+/// prefs file, the game's statics back to their defaults and a seeded Random. A message or
+/// coroutine that threw fails the test.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
+    readonly StringWriter log = new StringWriter();
+    readonly TextWriter output = Console.Out;
+
     protected GameTest()
     {
         PlayerPrefs.Path = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".prefs");
         Host.Setup();
         MoneyCounter.Held = 0;
         Difficulty.Value = 0;
+        MyInput.LoadBindings();
+        Volume.Music = Volume.Effects = Volume.Steps = 1;
         UnityEngine.Random.InitState(7);
+        Console.SetOut(log);
     }
 
     public void Dispose()
     {
         File.Delete(PlayerPrefs.Path);
+        Console.SetOut(output);
+        output.Write(log);
+        Assert.DoesNotContain("Exception:", log.ToString());
     }
 
     /// <summary>
