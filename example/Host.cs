@@ -127,7 +127,8 @@ public static class Host
         return toggle;
     }
 
-    // The managers every scene shares: the fader, the scene transition, and a camera.
+    // The managers every scene shares: the fader, the scene transition and the audio pool; a
+    // level also has the camera rig.
     static void Managers(bool level)
     {
         var overlay = Obj("Overlay").AddComponent<SpriteRenderer>();

@@ -109,6 +109,7 @@ public class PlatformingController : Mobile, IControllable
                 if(Up < -0.5f && LedgeGrabDuration < 1.12f)
                 {
                     Drop();
+                    return;
                 }
             }
             else if (LedgeGrabDuration > 0.7f)
@@ -122,6 +123,7 @@ public class PlatformingController : Mobile, IControllable
                 else if (Up < -0.7f)
                 {
                     Drop();
+                    return;
                 }
                 else
                 {

@@ -248,6 +248,23 @@ public class MovementTests : GameTest
         Assert.Equal(level > 0, At(p).x > 1);
     }
 
+    // A drop steps back from the wall and down, so the ledge does not catch again.
+    [Fact]
+    public void Ledge_DropStepsBackAndDown()
+    {
+        Block(2, 1, 2, 2);
+        var point = Ledge(1, 2, 0.8f, 0.6f);
+        var p = Player(0);
+        Place(p, 0.75f, 2.3f);
+        p.FaceRight = true;
+        Step(16);
+        var hang = At(p);
+        Step(2, KeyCode.DownArrow);
+        Assert.Equal(0, p.LedgeGrabDuration);
+        Assert.Equal(hang.x - 0.75f, At(p).x, 3);
+        Assert.InRange(At(p).y, hang.y - 0.5f, hang.y - 0.34f);
+    }
+
     // Pushing into a ledge within reach from the ground goes straight into the climb, unless it is hang-only.
     [Theory]
     [InlineData(false, 0.66f, true)]
