@@ -101,6 +101,18 @@ public static class Host
         return box;
     }
 
+    // A body with hitboxes under its Rigidbody2D, a placeholder sprite, an animator and health.
+    static Health Body(GameObject go, float w, float h, int maxHP, string layer = null)
+    {
+        Box(go, w, h, layer);
+        go.AddComponent<Rigidbody2D>();
+        go.AddComponent<SpriteRenderer>().sprite = Blank();
+        go.AddComponent<Animator>();
+        var health = go.AddComponent<Health>();
+        health.MaxHP = maxHP;
+        return health;
+    }
+
     static GameObject Ground(string name, float x, float y, float w, float h, string layer = "Solid")
     {
         var go = Obj(name, null, x, y);
@@ -226,13 +238,7 @@ public static class Host
     public static GameObject Player(float x, float y)
     {
         var go = Obj("Player", null, x, y);
-        Box(go, 0.5f, 1, "Player");
-        go.AddComponent<Rigidbody2D>();
-        go.AddComponent<SpriteRenderer>().sprite = Blank();
-        go.AddComponent<Animator>();
-        var health = go.AddComponent<Health>();
-        health.MaxHP = 24;
-        health.EasyMultiplier = 1;
+        Body(go, 0.5f, 1, 24, "Player").EasyMultiplier = 1;
         go.AddComponent<Mana>().Max = 120;
         go.AddComponent<PlatformingController>();
         var hit = Silent("hit");
@@ -282,11 +288,7 @@ public static class Host
     static GameObject Blob()
     {
         var blob = Engine.Prefab("Blob");
-        Box(blob, 0.8f, 0.6f);
-        blob.AddComponent<Rigidbody2D>();
-        blob.AddComponent<SpriteRenderer>().sprite = Blank();
-        blob.AddComponent<Animator>();
-        blob.AddComponent<Health>().MaxHP = 16;
+        Body(blob, 0.8f, 0.6f, 16);
         var b = blob.AddComponent<Blob>();
         var bump = Obj("Bump", blob.transform);
         b.PassiveHitbox = bump.AddComponent<PassiveHitbox>();
@@ -403,13 +405,7 @@ public static class Host
         Box(Obj("Pit", null, 31.75f, -2.5f), 3, 2, null, true).gameObject.AddComponent<SoftReset>();
 
         var crate = Obj("Crate", null, 4, 0.5f);
-        Box(crate, 0.8f, 0.8f);
-        crate.AddComponent<Rigidbody2D>();
-        crate.AddComponent<SpriteRenderer>().sprite = Blank();
-        crate.AddComponent<Animator>();
-        var crateHealth = crate.AddComponent<Health>();
-        crateHealth.MaxHP = 12;
-        crateHealth.weight = 3;
+        Body(crate, 0.8f, 0.8f, 12).weight = 3;
         var smash = crate.AddComponent<Smashable>();
         smash.Coins = Coin();
         var gib = Engine.Prefab("Gib");
