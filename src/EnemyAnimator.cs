@@ -26,7 +26,9 @@ public class EnemyAnimator : MonoBehaviour
 
     void Start ()
     {
-        GetComponent<AttackPatternPlayer> ();
+        var attacks = GetComponent<AttackPatternPlayer> ();
+        attacks.OnStart += OnStart;
+        attacks.OnLandCancel += endLag => OnLandCancel ();
         Animator = GetComponent<Animator> ();
         health = GetComponent<Health> ();
         health.OnStruck += OnHurt;

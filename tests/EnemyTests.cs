@@ -208,6 +208,23 @@ public class EnemyTests : GameTest
         Assert.True(ai.GetComponent<Animator>().GetBool("Grounded"));
     }
 
+    [Fact]
+    public void Pattern_HopLandCancelsOnTheAnimator()
+    {
+        Scene();
+        var hop = C(AnimationComponentType.addForce, 0, 1);
+        hop.force = new Vector2(0, 6);
+        var f = Fd("Hop", 200, hop);
+        f.landCancel = true;
+        var a = Fighter(1, Opt(Pat(f))).GetComponent<Animator>();
+        a.SetTrigger("Jump");
+        Host.Wake();
+        Until(() => a.CurrentState == "Hop");
+        Assert.False(a.GetBool("Jump"));
+        Until(() => a.GetBool("LandCancel"), 100);
+        Assert.False(a.GetComponent<AttackPatternPlayer>().Attacking);
+    }
+
     [Theory]
     [InlineData(1.5f, 0, 0, true, 1, true)]
     [InlineData(2.5f, 0, 0, true, 1, false)]
