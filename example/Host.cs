@@ -258,6 +258,7 @@ public static class Host
         var kick = Obj("Kick Hitbox", go.transform, x - 0.7f, y);
         attacks.KickHitbox = Box(kick, 1, 0.6f, null, true);
         attacks.Projectile = Axe();
+        attacks.AxeUnlocked = true;
         var animator = go.AddComponent<PlatformingAnimator>();
         animator.JumpClip = Engine.Prefab("Jump Dust");
         animator.JumpClip.AddComponent<SpriteRenderer>().sprite = Blank();

@@ -48,7 +48,7 @@ public class AttackController : MonoBehaviour, IControllable
 
     public bool SuperArmor { get { return ArmorFrames > 0; } }
 
-    public bool AxeUnlocked { get; set; }
+    [field: SerializeField] public bool AxeUnlocked { get; set; }
 
     void Start()
     {

@@ -222,9 +222,6 @@ public class CombatTests : GameTest
         var mana = p.GetComponent<Mana>();
         var bar = UnityEngine.Object.FindObjectOfType<GUIBar>().transform;
         Hold(3, KeyCode.V);
-        Assert.Equal(120, mana.Left);
-        p.GetComponent<AttackController>().AxeUnlocked = true;
-        Hold(3, KeyCode.V);
         Assert.Equal(80, mana.Left);
         Assert.Equal(80 / 120f, bar.localScale.x, 3);
         Frames(15);
@@ -247,6 +244,10 @@ public class CombatTests : GameTest
         Assert.Equal(20, mana.Left);
         Assert.Equal(1 / 6f, bar.localScale.x, 3);
         p.Health.Heal(200);
+        Assert.Equal(120, mana.Left);
+        p.GetComponent<AttackController>().AxeUnlocked = false;
+        Frames(45);
+        Hold(3, KeyCode.V);
         Assert.Equal(120, mana.Left);
     }
 
