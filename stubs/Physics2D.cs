@@ -1,5 +1,6 @@
 // Stand-in for the engine's 2D physics: colliders, shape and ray queries, the layer tables and the
-// trigger messages. Nothing is simulated: bodies only group colliders, and colliders do not rotate.
+// trigger messages, sent only where at least one of the two colliders has a Rigidbody2D. Nothing is
+// simulated: bodies only group colliders, and colliders do not rotate.
 using System;
 using System.Collections.Generic;
 
@@ -178,8 +179,8 @@ namespace UnityEngine
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (ignored[layer1] & 1 << layer2) != 0;
 
         /// <summary>
-        /// Sends OnTriggerEnter2D / OnTriggerExit2D to both objects of each trigger pair that starts or
-        /// stops overlapping. Called by the frame loop after each fixed step.
+        /// Sends OnTriggerEnter2D / OnTriggerExit2D to both objects of each trigger pair, one of them
+        /// on a Rigidbody2D, that starts or stops overlapping. Called by the frame loop after each fixed step.
         /// </summary>
         internal static void Step()
         {
@@ -194,7 +195,7 @@ namespace UnityEngine
                 for (int j = 0; j < live.Count; j++)
                 {
                     Collider2D a = live[i], b = live[j];
-                    if ((!b.isTrigger || j > i) && !GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) && Touching(a, b) && !Siblings(a, b))
+                    if ((!b.isTrigger || j > i) && !GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) && Touching(a, b) && (a.Body != null || b.Body != null) && !Siblings(a, b))
                     {
                         now.Add(contacts.Contains((b, a)) ? (b, a) : (a, b));
                     }

@@ -62,7 +62,7 @@ public class FlowTests : GameTest
             Host.Wake();
         });
         var p = Level();
-        var exit = Host.Obj("Exit", null, 2, 0.5f);
+        var exit = Host.Obj("Exit", null, 3, 0.5f);
         Host.Box(exit, 1, 1, interact ? "Interactable" : null, !interact);
         if (interact)
         {
@@ -77,8 +77,14 @@ public class FlowTests : GameTest
             t.Entrance = "2";
         }
         Host.Wake();
-        Frames(2);
-        Put(p, 2);
+        Frames(60);
+        Assert.Equal("StartingArea", SceneManager.GetActiveScene().name);
+        Input.Press(KeyCode.RightArrow);
+        while (p.transform.position.x < 2.3f && Overlay == Color.clear)
+        {
+            Frames(1);
+        }
+        Input.Release(KeyCode.RightArrow);
         Frames(3);
         if (interact)
         {
