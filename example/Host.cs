@@ -239,6 +239,8 @@ public static class Host
     {
         var go = Obj("Player", null, x, y);
         Body(go, 0.5f, 1, 24, "Player").EasyMultiplier = 1;
+        // The pivot stands 0.48 above the feet, as a character sprite's would.
+        go.GetComponent<BoxCollider2D>().offset = new Vector2(0, 0.02f);
         go.AddComponent<Mana>().Max = 120;
         go.AddComponent<PlatformingController>();
         var hit = Silent("hit");
@@ -262,6 +264,7 @@ public static class Host
         var animator = go.AddComponent<PlatformingAnimator>();
         animator.JumpClip = Engine.Prefab("Jump Dust");
         animator.JumpClip.AddComponent<SpriteRenderer>().sprite = Blank();
+        animator.JumpClip.AddComponent<RandomAnimation>().clips = new[] { new AnimationClip { name = "Dust", length = 0.25f } };
         var sounds = go.AddComponent<Sounds>();
         sounds.StepSound = Silent("step");
         sounds.HurtSound = hit;
@@ -343,9 +346,9 @@ public static class Host
     public static void BuildLevel()
     {
         Managers(true);
-        var entrance = Obj("Entrance 1", null, 0, 0.5f).AddComponent<Entrance>();
+        var entrance = Obj("Entrance 1", null, 0, 0.48f).AddComponent<Entrance>();
         entrance.transition = TransitionTypes.Fade;
-        var player = Player(0, 0.5f);
+        var player = Player(0, 0.48f);
         var health = player.GetComponent<Health>();
         Hud(health);
 
@@ -370,6 +373,7 @@ public static class Host
 
         var music = Obj("Music");
         music.AddComponent<MusicPlayer>();
+        music.GetComponent<AudioSource>().loop = true;
         var theme = Obj("Theme").AddComponent<MusicTheme>();
         theme.clip = Silent("theme", 30);
 

@@ -29,21 +29,29 @@ public static class Program
             {
                 continue;
             }
-            switch (words[0])
+            try
             {
-                case "hold":
-                    var keys = words[1].Split('+').Select(k => Enum.Parse<KeyCode>(k)).ToList();
-                    keys.ForEach(Input.Press);
-                    Frames(int.Parse(words[2]));
-                    keys.ForEach(Input.Release);
-                    break;
-                case "wait":
-                    Frames(int.Parse(words[1]));
-                    break;
-                case "click":
-                    Click(words[1]);
-                    Frames(1);
-                    break;
+                switch (words[0])
+                {
+                    case "hold":
+                        var keys = words[1].Split('+').Select(k => Enum.Parse<KeyCode>(k)).ToList();
+                        var frames = int.Parse(words[2]);
+                        keys.ForEach(Input.Press);
+                        Frames(frames);
+                        keys.ForEach(Input.Release);
+                        break;
+                    case "wait":
+                        Frames(int.Parse(words[1]));
+                        break;
+                    case "click":
+                        Click(words[1]);
+                        Frames(1);
+                        break;
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
+            {
+                Console.WriteLine("not understood: " + line);
             }
         }
         Report();

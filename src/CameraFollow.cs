@@ -8,8 +8,8 @@ using UnityEngine;
 public class CameraFollow : MonoBehaviour
 {
     /// <summary>
-    /// The transform under this one that shows where the view really is (after shake and pixel
-    /// snap); BackgroundElement measures from it.
+    /// The transform under this one that the camera hangs from: where the view is, before shake
+    /// and pixel snap; BackgroundElement measures from it.
     /// </summary>
     public Transform CameraOffsetRoot;
 

@@ -339,8 +339,6 @@ public class AssetTests : GameTest
     {
         var player = Level();
         var anim = player.GetComponent<Animator>();
-        // The dust needs the pivot under 0.5 above the ground; the host's player stands 0.5 up.
-        player.GetComponent<BoxCollider2D>().offset = new Vector2(0, 0.25f);
         Frames(10);
         Hold(2, KeyCode.Z);
         Assert.True(anim.GetBool("JumpStartup"));
@@ -352,6 +350,7 @@ public class AssetTests : GameTest
         Assert.Equal(player.Forward, dust.transform.Forward());
         Frames(20);
         Assert.False(anim.GetBool("Grounded"));
+        Assert.False(dust);
     }
 
     [Fact]

@@ -185,13 +185,13 @@ public class FlowTests : GameTest
         SceneManager.Register("Exploraforest", () =>
         {
             Host.BuildLevel();
-            Put(UnityEngine.Object.FindObjectOfType<Entrance>(), -2);
+            Put(UnityEngine.Object.FindObjectOfType<Entrance>(), -2, 0.48f);
         });
         Menu("Forest");
         Click("Start");
         Engine.Run(1.5f);
         Assert.Equal("Exploraforest", SceneManager.GetActiveScene().name);
-        Assert.Equal(new Vector3(-2, 0.5f), UnityEngine.Object.FindObjectOfType<PlatformingController>().transform.position);
+        Assert.Equal(new Vector3(-2, 0.48f), UnityEngine.Object.FindObjectOfType<PlatformingController>().transform.position);
         Assert.Equal(1, PlayerPrefs.GetInt("difficulty"));
     }
 
@@ -388,6 +388,8 @@ public class FlowTests : GameTest
         Assert.Equal(0.4f, music.volume);
         Assert.Equal(0, music.priority);
         Assert.Equal(0.25f, Landing());
+        Engine.Run(30);
+        Assert.Same(music, Playing("theme"));
     }
 
     [Theory]

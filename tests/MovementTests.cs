@@ -65,7 +65,7 @@ public class MovementTests : GameTest
         Step(1, KeyCode.Z);
         Step(4);
         Assert.True(p.Grounded);
-        Assert.Equal(0.5f, At(p).y, 3);
+        Assert.Equal(0.48f, At(p).y, 3);
         float top = 0;
         for (int i = 0; i < 60; i++)
         {
@@ -75,7 +75,7 @@ public class MovementTests : GameTest
         Assert.InRange(top - 0.5f, 1.25f, 1.45f);
         Assert.True(p.Grounded);
         Assert.Equal(0, p.GroundLevel, 3);
-        Assert.Equal(0.5f, At(p).y, 3);
+        Assert.Equal(0.48f, At(p).y, 3);
         Step(10, KeyCode.DownArrow);
         Assert.True(p.Crouching);
         Assert.Equal(0, p.HMomentum);
@@ -95,9 +95,9 @@ public class MovementTests : GameTest
         Step(1, Keys(held + " Z"));
         Step(4, keys);
         Assert.True(p.Grounded);
-        Assert.Equal(0.5f, At(p).y, 3);
+        Assert.Equal(0.48f, At(p).y, 3);
         Step(1, keys);
-        Assert.Equal(0.5f + up * 0.02f, At(p).y, 3);
+        Assert.Equal(0.48f + up * 0.02f, At(p).y, 3);
         Assert.Equal(side, p.HMomentum, 3);
         Assert.Equal(gravity, p.Gravity);
         float target = Math.Sign(side) * 3.5f;
@@ -120,7 +120,7 @@ public class MovementTests : GameTest
         Step(60);
         Assert.True(p.Grounded);
         Assert.Equal(0, p.VMomentum);
-        Assert.Equal(0.5f, At(p).y, 3);
+        Assert.Equal(0.48f, At(p).y, 3);
     }
 
     // A jump is still allowed for 0.1 s after running off an edge.
@@ -193,7 +193,7 @@ public class MovementTests : GameTest
     {
         var p = Level();
         var ledge = At(UnityEngine.Object.FindObjectOfType<WallGrabPoint>());
-        Place(p, ledge.x - 0.5f, 0.5f);
+        Place(p, ledge.x - 0.5f, 0.48f);
         Step(1, KeyCode.Z, KeyCode.RightArrow);
         Step(30);
         Assert.True(p.LedgeGrabDuration > 0.7f);
@@ -201,7 +201,7 @@ public class MovementTests : GameTest
         Assert.True(p.FaceRight);
         Step(3, KeyCode.UpArrow);
         Assert.InRange(p.LedgeGrabDuration, 0.01f, 0.7f);
-        Step(9);
+        Step(11);
         Assert.True(p.Grounded);
         Assert.Equal(ledge.y, p.GroundLevel, 3);
         Assert.Equal(ledge.x + 0.2f, At(p).x, 3);
@@ -281,7 +281,7 @@ public class MovementTests : GameTest
         Assert.Equal(first, p.LedgeGrabDuration, 3);
         Step(20);
         Assert.Equal(climbs, p.Grounded);
-        Assert.Equal(climbs ? 1.5f : 1, At(p).y, 3);
+        Assert.Equal(climbs ? 1.48f : 1, At(p).y, 3);
     }
 
     // Ledge points go where a cell and its right neighbour differ in being open, with both cells above

@@ -189,7 +189,7 @@ public class WorldTests : GameTest
         var drop = barrel.AddComponent<Destructible>().Drop = Engine.Prefab("Potion");
         drop.AddComponent<Mobile>();
         Host.Wake();
-        Move(pc, 3.3f, 0.5f);
+        Move(pc, 3.3f, 0.48f);
         Hold(1, KeyCode.RightArrow);
         Frames(10);
         var coins = new List<int>();
