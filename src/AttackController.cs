@@ -230,7 +230,7 @@ public class AttackController : MonoBehaviour, IControllable
                                     ScreenShake.Shake(ac.DamageCategory.ScreenShake());
                                 hit = true;
                             }
-                            else if(!hit && frame == ac.startFrame + ac.activeFrames - 1)
+                            else if(!hit && frame >= ac.startFrame + ac.activeFrames - 1)
                             {
                                 AudioPool.PlaySound(transform.position, ac.MissSound, volumeScale: 0.5f, pitch: 1f);
                             }
@@ -478,11 +478,12 @@ public class AttackController : MonoBehaviour, IControllable
 
             // The counter is checked before the neutral attack and is allowed even during
             // blockstun.
-            if (CanCounter && InputToken.Attack)
+            if (CounterAttack != null && CanCounter && InputToken.Attack)
             {
                 Animator.SetBool("Blocking", false);
                 Animator.ResetTrigger("StartBlock");
                 Blocking = false;
+                InputToken.ClearAttack();
                 yield return PlayAttack(CounterAttack);
                 break;
             }
@@ -491,6 +492,7 @@ public class AttackController : MonoBehaviour, IControllable
                 Animator.SetBool("Blocking", false);
                 Animator.ResetTrigger("StartBlock");
                 Blocking = false;
+                InputToken.ClearAttack();
                 yield return PlayAttack(NeutralAttack);
                 break;
             }

@@ -259,9 +259,9 @@ public class AttackPatternPlayer : MonoBehaviour
                 }
                 else
                 {
-                    // The miss sound plays only on the last active frame, and only if this
-                    // component never hit.
-                    if (frame == ac.startFrame + ac.activeFrames - 1 && !state.HasHit(index))
+                    // The miss sound plays only on the last active frame (the start frame when
+                    // there are none), and only if this component never hit.
+                    if (frame >= ac.startFrame + ac.activeFrames - 1 && !state.HasHit(index))
                     {
                         AudioPool.PlaySound(transform.position, ac.MissSound, 0.5f, 1f);
                     }

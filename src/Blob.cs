@@ -240,7 +240,7 @@ public class Blob : MobileEnemy
     protected override void OnStruck(AttackData data)
     {
         // Ignores further hits once KO'd so the death flinch is not restarted.
-        if (KO && State == S_Flinching) return;
+        if (KO && State == S_Flinching && Animator.GetBool("KO")) return;
         ApplyFlinch(data);
         StunFrames = data.StunFrames;
         EnterState(S_Flinching);

@@ -81,15 +81,15 @@ public class BossBlob : MobileEnemy
             return;
         }
 
-        // Without a distance rule it reverses its current drift; a momentum of exactly 0.1 falls
-        // through to the random pick.
+        // Without a distance rule it reverses its current drift; a momentum within 0.1 of zero
+        // falls through to the random pick.
         if (HMomentum > 0.1f)
         {
             HMomentum = Aggro * -1;
             return;
         }
 
-        if (HMomentum < 0.1f)
+        if (HMomentum < -0.1f)
         {
             HMomentum = Aggro;
             return;

@@ -8,7 +8,7 @@ public class Coin : Mobile
         // Scale between 0.8 and 1.2; a larger scale gives a wider horizontal spread and a lower
         // launch, e.g. 1.2 gives 5/1.2 ≈ 4.2 upward.
         float momentumscale = Random.value * 0.4f + 0.8f;
-        HMomentum = 0.7f - Random.value *1.4f*momentumscale;
+        HMomentum = (0.7f - Random.value *1.4f)*momentumscale;
         VMomentum = 5f/momentumscale;
         base.Start();
     }

@@ -22,9 +22,12 @@ public class CreditsParser
 
     public IEnumerable<string> GetRandom()
     {
-        // Shuffles in place with a comparer that returns random signs. Each call reorders and
-        // returns the same list.
-        names.Sort((a, b) => UnityEngine.Random.Range(int.MinValue, int.MaxValue));
+        // Shuffles in place (Fisher-Yates). Each call reorders and returns the same list.
+        for (int i = names.Count - 1; i > 0; i--)
+        {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            (names[i], names[j]) = (names[j], names[i]);
+        }
 
         return names;
     }

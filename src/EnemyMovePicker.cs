@@ -80,7 +80,7 @@ public class EnemyMovePicker : MonoBehaviour
         // Picks a move only every 12th tick, and only when idle and not mid-turn.
         if (((++frameCount) % 12) == 1 && NeutralState && !Turning)
         {
-            AttackPattern move = PickMove();
+            AttackPattern move = recovering || Counter ? null : PickMove();
             // After a hit or a block, a recovery move replaces the normal pick.
             if (recovering || Counter)
             {

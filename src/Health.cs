@@ -42,8 +42,9 @@ public class Health : MonoBehaviour
         attackData.StruckWeight = Mathf.Max(this.weight, attackData.StruckWeight);
         attackData.Struck = this;
 
-        // Freezes only when the target was not already KO and this hit reaches its remaining HP.
-        if (Loss < MaxHP && attackData.Damage >= HPLeft)
+        // Freezes only when the target was not already KO and this hit, less the bonus health left,
+        // reaches its remaining HP.
+        if (Loss < MaxHP && attackData.Damage - bonusHealthLeft >= HPLeft)
         {
             ScreenFreeze.Freeze(6);
         }

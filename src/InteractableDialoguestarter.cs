@@ -25,9 +25,9 @@ public class InteractableDialoguestarter : Interactable
         dr.StartDialogue();
         DialogueUI.OnEndDialogueOnce += (a, b) =>
         {
-            // This handler can run after the object is destroyed, and Unity's null check avoids
-            // touching it then.
-            if (this.gameObject != null && gameObject)
+            // This handler can run after the object is destroyed, and Unity's null check on this
+            // component avoids touching it then.
+            if (this != null && gameObject)
             {
                 GetComponent<Collider2D>().enabled = true;
             }

@@ -28,8 +28,10 @@ public class MusicPlayer : MonoBehaviour
 
     public void PlaySong(AudioClip clip, float delay = 0f)
     {
-        // Stops any pending delayed loop before switching songs.
-        StopAllCoroutines();
+        // Stops any pending delayed loop before switching songs; the manual loop of the song asked
+        // for again goes on.
+        if (clip == null || clip != source.clip || source.loop)
+            StopAllCoroutines();
 
         if (clip == null)
         {
@@ -47,6 +49,7 @@ public class MusicPlayer : MonoBehaviour
             else
             {
                 source.clip = clip;
+                source.loop = true;
                 source.PlayDelayed(0.5f);
             }
         }

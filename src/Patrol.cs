@@ -102,7 +102,7 @@ public class Patrol : MonoBehaviour
                 
             }
 
-            var dx = Mathf.Sign(home.x - transform.position.x);
+            var dx = Mathf.Abs(home.x - transform.position.x);
             if (dx > 6)
             {
                 UsefulShit.OnCamera(transform, 2);

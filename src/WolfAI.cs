@@ -19,7 +19,7 @@ public class WolfAI : MonoBehaviour
     Mobile player;
 
     /// <summary>
-    /// Sight is lost 3 seconds after the last sighting.
+    /// Sight is lost 3 seconds after the last sighting, or after the attack began.
     /// </summary>
     bool LostSight => LastSeen + 3 < Time.timeSinceLevelLoad;
     Vector2 PlayerPosition => player.transform.position;
@@ -104,6 +104,7 @@ public class WolfAI : MonoBehaviour
                 SetState(sleep: true);
                 break;
             case State.attack:
+                LastSeen = Time.timeSinceLevelLoad;
                 SetState(chase: true, movePicker: true);
                 break;
             case State.dead:
@@ -133,6 +134,7 @@ public class WolfAI : MonoBehaviour
         else if (CurrentState != State.attack && ad.Source == player.gameObject)
         {
             mobile.LookAtPlayer = true;
+            StopAllCoroutines();
             SetState(State.attack);
         }
     }

@@ -277,11 +277,17 @@ namespace UnityEngine
         }
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Component : Object
     {
         internal GameObject go;
 
-        public GameObject gameObject => go;
+        // As in the engine, a destroyed component no longer reaches its object.
+        public GameObject gameObject => destroyed ? throw new MissingReferenceException("The object of type " + GetType().Name + " has been destroyed but you are still trying to access it.") : go;
         public Transform transform => go.transform;
 
         public T GetComponent<T>()

@@ -517,6 +517,19 @@ namespace UnityEngine
     {
         private static System.Random rng = new System.Random();
 
+        // Holds the generator itself: InitState starts a new one, so putting a state back after
+        // InitState resumes the sequence it was read from.
+        public struct State
+        {
+            internal System.Random rng;
+        }
+
+        public static State state
+        {
+            get => new State { rng = rng };
+            set => rng = value.rng;
+        }
+
         public static void InitState(int seed)
         {
             rng = new System.Random(seed);

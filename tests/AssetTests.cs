@@ -251,6 +251,17 @@ public class AssetTests : GameTest
             orders.Add(string.Join(",", list));
         }
         Assert.True(orders.Count > 15);
+        // Unbiased: the last of ten names stays last about one time in ten.
+        var ten = new CreditsParser(new TextAsset(string.Join(",", names.Take(10))));
+        var last = ten.GetRandom().Last();
+        int stays = 0;
+        for (int i = 0; i < 1000; i++)
+        {
+            var now = ten.GetRandom().Last();
+            stays += now == last ? 1 : 0;
+            last = now;
+        }
+        Assert.InRange(stays, 60, 140);
     }
 
     static Texture2D Sheet(params Color[] pixels)

@@ -171,6 +171,30 @@ public class CombatTests : GameTest
         Assert.Equal("Counter", Clip(p));
     }
 
+    // With no counter pattern, a press in the counter window is ignored, and one after the
+    // blockstun plays a jab: the press is used up, so it does not cancel the jab once it hits.
+    [Fact]
+    public void Block_AttackPressFromBlockPlaysOnePattern()
+    {
+        var p = Level();
+        var attacks = p.GetComponent<AttackController>();
+        attacks.CounterAttack = null;
+        attacks.NeutralAttack.FrameData.cancelFrame = 4;
+        var dummy = Dummy(-1);
+        Input.Press(KeyCode.C);
+        Frames(5);
+        var spike = Spike(0, 6);
+        Frames(3);
+        UnityEngine.Object.Destroy(spike);
+        Hold(3, KeyCode.X);
+        Frames(30);
+        Assert.True(attacks.Blocking);
+        Hold(3, KeyCode.X);
+        Frames(20);
+        Assert.Equal("Jab", Clip(p));
+        Assert.Equal(2, dummy.Loss);
+    }
+
     [Theory]
     [InlineData(3, 5)]
     [InlineData(30, 4)]

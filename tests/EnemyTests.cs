@@ -422,9 +422,11 @@ public class EnemyTests : GameTest
         Scene();
         var wolf = Wolf(3.5f);
         wolf.sleep = true;
+        // Behind a wall, woken more than 3 s in: it attacks though it does not see the player.
+        Wall(1.9f);
         Host.Wake();
         var a = wolf.GetComponent<Animator>();
-        Frames(10);
+        Frames(190);
         Assert.Equal("DeadRest", a.CurrentState);
         Assert.False(wolf.GetComponent<Chase>().enabled || wolf.GetComponent<Sentry>().enabled);
         Hold(30, KeyCode.RightArrow);
@@ -470,6 +472,22 @@ public class EnemyTests : GameTest
         var a = blob.GetComponent<Animator>();
         Until(() => a.GetBool("MiniJump"), 120);
         Until(() => !blob.Grounded, 60);
+    }
+
+    // A killing hit while the blob still flinches from the last one knocks it out all the same.
+    [Fact]
+    public void Blob_KilledWhileFlinchingIsKnockedOut()
+    {
+        Scene();
+        var blob = MakeBlob(3);
+        Host.Wake();
+        Frames(2);
+        Hurt(blob, 3, 30);
+        Frames(2);
+        Assert.True(blob.Flinching);
+        Hurt(blob, 40);
+        Assert.True(blob.GetComponent<Animator>().GetBool("KO"));
+        Assert.False(blob.GetComponent<Collider2D>().enabled);
     }
 
     [Fact]

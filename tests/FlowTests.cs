@@ -131,6 +131,21 @@ public class FlowTests : GameTest
         Assert.True(sage.enabled);
     }
 
+    // A dialogue may end after its starter is gone, as in a scene change.
+    [Fact]
+    public void Dialogue_EndsAfterItsStarterIsDestroyed()
+    {
+        var p = Level();
+        var sage = Find<BoxCollider2D>("Sage");
+        Put(p, -4);
+        Frames(5);
+        Up();
+        UnityEngine.Object.Destroy(sage.gameObject);
+        Next();
+        Next();
+        Assert.Equal("", Lines.Text.text);
+    }
+
     [Fact]
     public void DeathDialogue_StartsFromItsNode()
     {
@@ -454,5 +469,13 @@ public class FlowTests : GameTest
         }
         Assert.Equal("-----LL-----LL", heard);
         Assert.InRange(dripped, 3, 10);
+        // The same song asked for again keeps its loop; a song with no delay after it loops too.
+        var music = UnityEngine.Object.FindObjectOfType<MusicPlayer>();
+        music.PlaySong(theme.clip, theme.delay);
+        Engine.Run(0.6f);
+        Assert.NotNull(Playing("loop"));
+        music.PlaySong(Host.Silent("next", 0.2f));
+        Engine.Run(1);
+        Assert.NotNull(Playing("next"));
     }
 }

@@ -24,12 +24,14 @@ namespace UnityEngine.Tilemaps
                 seed = (seed + 1185682173L) + (seed << 7);
                 seed = (seed + 3197579439L) ^ (seed << 11);
 
-                // This reseeds Unity's global random state, so other code drawing from
-                // UnityEngine.Random afterward gets values that depend on the last tile drawn.
+                // This reseeds Unity's global random state for the draw, and puts the state back
+                // after it, so other code drawing from UnityEngine.Random is not affected.
+                var state = UnityEngine.Random.state;
                 UnityEngine.Random.InitState((int)seed);
                 // Random.value can return 1.0, which would give index == Length and throw, e.g. 4
                 // sprites * 1.0 = 4.
                 int index = (int)(m_Sprites.Length * UnityEngine.Random.value);
+                UnityEngine.Random.state = state;
                 tileData.sprite = m_Sprites[index];
             }
         }
