@@ -374,7 +374,7 @@ public class AttackController : MonoBehaviour, IControllable
         var attackData = new AttackData()
         {
             Damage = ac.DamageCategory.Damage(2),
-            ForceAndDirection = (int)pc.Forward * ac.DamageCategory.KBForce(),
+            ForceAndDirection = pc.Forward * ac.DamageCategory.KBForce(),
             VerticalForce = ac.verticalKnockback,
             Source = gameObject,
             StunFrames = ac.DamageCategory.StunFrames()

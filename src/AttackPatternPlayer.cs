@@ -140,7 +140,7 @@ public class AttackPatternPlayer : MonoBehaviour
                     yield return Play(attackPattern.DPCancel);
                     state.Cancel();
                 }
-                else if (attackPattern.CrouchCancel != null && (Vector2)InputToken.CurrentDirection == Vector2.down)
+                else if (attackPattern.CrouchCancel != null && InputToken.CurrentDirection == Vector2.down)
                 {
                     InputToken.ClearAttack();
                     yield return Play(attackPattern.CrouchCancel);
@@ -326,7 +326,7 @@ public class AttackPatternPlayer : MonoBehaviour
             Mobile.HMomentum *= 0.5f;
             // Reads StruckWeight and Delta after the Strike call. The clamp keeps the extra
             // pushback between 0 and 3 against facing.
-            Mobile.HMomentum -= Mobile.Forward * 3f * Mathf.Clamp01(info.StruckWeight * 1f - info.Delta);
+            Mobile.HMomentum -= Mobile.Forward * 3f * Mathf.Clamp01(info.StruckWeight - info.Delta);
         }
 
         return result > 0;

@@ -27,7 +27,7 @@ public class Health : MonoBehaviour
         // Easy difficulty scales MaxHP once in Start, for example 1000 * 0.5 = 500. Any Loss
         // applied before Start is measured against the unscaled value.
         if (Difficulty.Value == 1)
-            MaxHP = Mathf.RoundToInt((float)MaxHP * EasyMultiplier);
+            MaxHP = Mathf.RoundToInt(MaxHP * EasyMultiplier);
     }
 
     public void Hurt(AttackData attackData)

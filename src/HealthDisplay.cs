@@ -60,7 +60,7 @@ public class HealthDisplay : MonoBehaviour
         {
             // Used only between 0 and full HP. With 5 sprites at 50% HP the index is round(0.5 ×
             // 4) = 2.
-            Portrait.sprite = HealthSprites[Mathf.RoundToInt(Target.HPPercent * (float)(HealthSprites.Length - 1))];
+            Portrait.sprite = HealthSprites[Mathf.RoundToInt(Target.HPPercent * (HealthSprites.Length - 1))];
         }
     }
 }

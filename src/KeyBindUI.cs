@@ -44,7 +44,7 @@ public class KeyBindUI : MonoBehaviour
             // Searching from the Button finds its own label, which shows the key, rather than the
             // row label set above.
             text = buttonUI.GetComponentInChildren<TextMeshProUGUI>();
-            text.text = binder.GetKey(button).ToString();
+            text.text = binder.GetKey(button);
 
             buttonTexts[button] = text;
         }

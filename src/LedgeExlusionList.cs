@@ -7,26 +7,26 @@ using UnityEngine.Tilemaps;
 public class LedgeExlusionList : ScriptableObject, ICollection<TileBase>
 {
     public List<TileBase> Exlude;
-    public int Count => ((ICollection<TileBase>)Exlude).Count;
+    public int Count => Exlude.Count;
     public bool IsReadOnly => ((ICollection<TileBase>)Exlude).IsReadOnly;
     public void Add(TileBase item)
     {
-        ((ICollection<TileBase>)Exlude).Add(item);
+        Exlude.Add(item);
     }
 
     public void Clear()
     {
-        ((ICollection<TileBase>)Exlude).Clear();
+        Exlude.Clear();
     }
 
     public bool Contains(TileBase item)
     {
-        return ((ICollection<TileBase>)Exlude).Contains(item);
+        return Exlude.Contains(item);
     }
 
     public void CopyTo(TileBase[] array, int arrayIndex)
     {
-        ((ICollection<TileBase>)Exlude).CopyTo(array, arrayIndex);
+        Exlude.CopyTo(array, arrayIndex);
     }
 
     public IEnumerator<TileBase> GetEnumerator()
@@ -37,16 +37,16 @@ public class LedgeExlusionList : ScriptableObject, ICollection<TileBase>
         {
             Exlude = new List<TileBase>();
         }
-        return ((ICollection<TileBase>)Exlude).GetEnumerator();
+        return Exlude.GetEnumerator();
     }
 
     public bool Remove(TileBase item)
     {
-        return ((ICollection<TileBase>)Exlude).Remove(item);
+        return Exlude.Remove(item);
     }
 
     IEnumerator IEnumerable.GetEnumerator()
     {
-        return ((ICollection<TileBase>)Exlude).GetEnumerator();
+        return Exlude.GetEnumerator();
     }
 }

@@ -471,7 +471,7 @@ public class PlatformingController : Mobile, IControllable
         AllowStairs = false;
         AllowSemiSolids = true;
         // Looks for stairs just below the feet.
-        bool downstairs = Physics2D.BoxCast(new Vector2(transform.position.x, transform.position.y - radius - 0.05f), new Vector2(radius, 0.07f), 0, new Vector2(0, -1), 0.2f, (int)Stairs);
+        bool downstairs = Physics2D.BoxCast(new Vector2(transform.position.x, transform.position.y - radius - 0.05f), new Vector2(radius, 0.07f), 0, new Vector2(0, -1), 0.2f, Stairs);
         if(OnStairs)
         {
             AllowStairs = true;

@@ -17,10 +17,10 @@ namespace UnityEngine.Tilemaps
             {
                 // Hash the cell coordinates into a seed so a cell always gets the same sprite on
                 // every refresh, instead of flickering between variants.
-                long seed = (long)location.x;
+                long seed = location.x;
                 seed = (seed + 2882343476L) + (seed << 15);
                 seed = (seed + 159903659L) ^ (seed >> 11);
-                seed ^= (long)location.y;
+                seed ^= location.y;
                 seed = (seed + 1185682173L) + (seed << 7);
                 seed = (seed + 3197579439L) ^ (seed << 11);
 
