@@ -16,7 +16,6 @@ public class BodyPush : MonoBehaviour
 
     public float GetPush()
     {
-        var force = 0f;
         if (activeCollisions.Count > 0)
         {
             if (activeCollisions[0] && activeCollisions[0].transform)
@@ -58,7 +57,7 @@ public class BodyPush : MonoBehaviour
             }
         }
 
-        return force;
+        return 0;
     }
 
     private void OnTriggerEnter2D(Collider2D collision)

@@ -31,15 +31,13 @@ public class KeyBindUI : MonoBehaviour
 
         foreach (var button in buttons)
         {
-            var capturedVar = button;
-
             var obj = Instantiate(ListPrefab, transform);
             var text = obj.GetComponentInChildren<TextMeshProUGUI>();
             text.text = button;
             var buttonUI = obj.GetComponentInChildren<Button>();
 
-            // The listener captures this per-button copy, so each row rebinds its own button.
-            buttonUI.onClick.AddListener(() => Listen(capturedVar));
+            // Each pass has its own loop variable, so each row rebinds its own button.
+            buttonUI.onClick.AddListener(() => Listen(button));
 
             // Searching from the Button finds its own label, which shows the key, rather than the
             // row label set above.
