@@ -381,8 +381,8 @@ public class AttackController : MonoBehaviour, IControllable
         };
 
         // Passing the shared list skips targets this attack already struck.
-        var l = this.Strike(KickHitbox, attackData, hits);
-        if (l > 0)
+        var struckCount = this.Strike(KickHitbox, attackData, hits);
+        if (struckCount > 0)
         {
             var delta = attackData.StruckWeight - pc.Health.weight;
             if (delta > -1)
@@ -394,7 +394,7 @@ public class AttackController : MonoBehaviour, IControllable
             
         }
 
-        return l > 0;
+        return struckCount > 0;
     }
 
     /// <summary>

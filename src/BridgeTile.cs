@@ -19,8 +19,8 @@ public class BridgeTile : TileBase
 
         // Rows below the top alternate on y parity. A negative odd y gives -1 and so still picks
         // index 2.
-        var pixelsFromEdge = position.y % 2;
-        int spriteIndex = isEdge ? 0 : pixelsFromEdge == 0 ? 1 : 2;
+        var rowParity = position.y % 2;
+        int spriteIndex = isEdge ? 0 : rowParity == 0 ? 1 : 2;
         if (isEdge)
         {
             spriteIndex = 0;

@@ -14,9 +14,9 @@ public class ContinousSpawner : MonoBehaviour
             // Adding the cooldown instead of resetting keeps the spacing even. The first spawn
             // happens on the first frame.
             timer += cooldown;
-            var thing = Instantiate(Prefab, transform.position, Quaternion.identity);
-            thing.transform.SetParent(transform);
-            Destroy(thing, LifeTime);
+            var spawned = Instantiate(Prefab, transform.position, Quaternion.identity);
+            spawned.transform.SetParent(transform);
+            Destroy(spawned, LifeTime);
         }
     }
 }

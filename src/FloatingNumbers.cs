@@ -24,19 +24,19 @@ public class FloatingNumbers : ObjectPool
 
     private System.Collections.IEnumerator SpawnTextRoutine(Vector3 location, int healthChange)
     {
-        var thing = Create();
+        var number = Create();
 
         // Negative numbers already carry their minus sign; positive ones get a "+".
-        thing.GetComponent<TMPro.TextMeshPro>().text = healthChange < 0 ? healthChange.ToString() : "+" + healthChange;
-        thing.GetComponent<TMPro.TextMeshPro>().color = healthChange < 0 ? HurtColor : HealColor;
+        number.GetComponent<TMPro.TextMeshPro>().text = healthChange < 0 ? healthChange.ToString() : "+" + healthChange;
+        number.GetComponent<TMPro.TextMeshPro>().color = healthChange < 0 ? HurtColor : HealColor;
 
-        thing.GetComponent<Animator>().SetTrigger("Play");
+        number.GetComponent<Animator>().SetTrigger("Play");
 
-        thing.transform.position = location;
+        number.transform.position = location;
 
         // Returned to the pool after 0.75 seconds of scaled time.
         yield return new WaitForSeconds(.75f);
 
-        Dispose(thing);
+        Dispose(number);
     }
 }

@@ -17,8 +17,8 @@ public class HitEffectPool : MonoBehaviour
     public static void PlayHitEffectAt(string type, Vector2 point, int forward)
     {
         // "low", "big" and "srk" pick their prefabs. Any other string, null included, gives Small.
-        var thing = Instantiate(type == "low" ? _instance.Low : (type == "big" ? _instance.Big : (type == "srk" ? _instance.SRK : _instance.Small)));
-        thing.transform.position = point;
-        UsefulShit.SetForward(thing.transform, forward);
+        var effect = Instantiate(type == "low" ? _instance.Low : (type == "big" ? _instance.Big : (type == "srk" ? _instance.SRK : _instance.Small)));
+        effect.transform.position = point;
+        UsefulShit.SetForward(effect.transform, forward);
     }
 }

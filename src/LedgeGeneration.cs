@@ -27,12 +27,12 @@ public class LedgeGeneration : MonoBehaviour
 
     public void Clear()
     {
-        List<Transform> l = new();
+        List<Transform> children = new();
         // Children are copied first because destroying them while iterating the transform would
         // change it. DestroyImmediate also works in edit mode.
         foreach (Transform c in transform)
-            l.Add(c);
-        l.ForEach(c =>
+            children.Add(c);
+        children.ForEach(c =>
         {
             DestroyImmediate(c.gameObject);
         });

@@ -30,11 +30,11 @@ public class MedusaHead : MonoBehaviour
 
     float flinch;
 
-    void OnStruck(AttackData obj)
+    void OnStruck(AttackData ad)
     {
 
         phb.Deactivate();
-        if (obj.Struck.HPLeft == 0)
+        if (ad.Struck.HPLeft == 0)
         {
             Destroy(gameObject, 0.5f);
             this.enabled = false;
@@ -44,7 +44,7 @@ public class MedusaHead : MonoBehaviour
         {
             // Flinch time is in seconds, with stun frames taken at 60 per second: 30 stun frames
             // gives 0.5 + 0.4 = 0.9 s. The hitbox comes back when it runs out.
-            flinch = (float)obj.StunFrames / 60 + 0.4f;
+            flinch = (float)ad.StunFrames / 60 + 0.4f;
         }
     }
 

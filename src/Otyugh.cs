@@ -181,15 +181,15 @@ public class Otyugh : MobileEnemy
         {
             // Leads the player by up to 1.4 s of movement.
             float interceptDx = InterceptDistance(Mathf.Clamp(Random.value * 2, 0, 1.4f));
-            float d = DeltaX;
+            float lowerBound = DeltaX;
             
-            if(d > 1.5f)
+            if(lowerBound > 1.5f)
             {
-                d = 1.5f;
+                lowerBound = 1.5f;
             }
             // The lower bound is DeltaX capped at 1.5 and the upper bound is 6.5. For example,
             // DeltaX 4 with intercept 0.9 gives 1.5.
-            interceptDx = Mathf.Clamp(interceptDx, d, 6.5f);
+            interceptDx = Mathf.Clamp(interceptDx, lowerBound, 6.5f);
             
             var proj = Instantiate(Projectile);
             var dy = player.transform.position.y - this.transform.position.y;

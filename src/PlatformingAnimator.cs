@@ -86,12 +86,12 @@ public class PlatformingAnimator : MonoBehaviour, IControllable
         {
             // On slippery ground the run speed follows input strength, 1.5 times faster when
             // pushing against the slide.
-            float frame = InputToken.AbsHor *4;
+            float speed = InputToken.AbsHor *4;
             if (InputToken.Horizontal != 0 && Mathf.Sign(pc.HMomentum) != pc.Forward)
             {
-                frame *= 1.5f;
+                speed *= 1.5f;
             }
-            Animator.SetFloat("Speed", frame);
+            Animator.SetFloat("Speed", speed);
         }
         else
         {

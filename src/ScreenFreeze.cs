@@ -18,8 +18,8 @@ public class ScreenFreeze : MonoBehaviour
         {
             // The normal speed is captured from timeScale only when the instance is first created.
             GameSpeed = Time.timeScale;
-            var thing = new GameObject("Screen Freeze");
-            _instance = thing.AddComponent<ScreenFreeze>();
+            var holder = new GameObject("Screen Freeze");
+            _instance = holder.AddComponent<ScreenFreeze>();
         }
 
         // Counts at 60 per second: 9 frames is 0.15 seconds.

@@ -95,20 +95,20 @@ public class Sentry : MonoBehaviour
 
     public bool CanSeeAndInFront(Vector2 point)
     {
-        var offFirstAxis = point - (Vector2)head.position;
+        var offset = point - (Vector2)head.position;
         // The point must lie on the facing side. Mathf.Sign(0) is 1, so a point directly above or
         // below counts as in front only when facing right.
-        if (Mathf.Sign(offFirstAxis.x) == Mobile.Forward)
+        if (Mathf.Sign(offset.x) == Mobile.Forward)
         {
-            var offFirstAxisMeasure = Mathf.Abs(offFirstAxis.x);
-            var offSecondAxisMeasure = Mathf.Abs(offFirstAxis.y);
-            if (offFirstAxisMeasure > visionRange)
+            var horizontal = Mathf.Abs(offset.x);
+            var vertical = Mathf.Abs(offset.y);
+            if (horizontal > visionRange)
             {
                 return false;
             }
             // Sees within 0.75 units vertically, or where the horizontal offset exceeds the
             // vertical. For example, 3 across and 2 up is seen, but 1 across and 2 up is not.
-            if (offSecondAxisMeasure < 0.75 || offFirstAxisMeasure > offSecondAxisMeasure)
+            if (vertical < 0.75 || horizontal > vertical)
             {
                 if (CanSee(point))
                 {

@@ -57,11 +57,11 @@ public class SmartTile : TileBase
 
         tileData.colliderType = Tile.ColliderType.Sprite;
 
-        // tmp is reset to identity but only written back in the mirrored branches. Other branches
-        // keep the transform from the base call.
-        Matrix4x4 tmp = tileData.transform;
+        // matrix is reset to identity but only written back in the mirrored branches. Other
+        // branches keep the transform from the base call.
+        Matrix4x4 matrix = tileData.transform;
 
-        tmp.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, 0), Vector3.one);
+        matrix.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, 0), Vector3.one);
 
         if (AllAlone && IsOpen(Vector3Int.up) && IsOpen(Vector3Int.down) && IsOpen(Vector3Int.right) && IsOpen(Vector3Int.left))
         {
@@ -89,9 +89,9 @@ public class SmartTile : TileBase
 
             // A 180° turn about Y mirrors the sprite horizontally, so one right-facing sprite also
             // covers the left-facing shape.
-            tmp.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
+            matrix.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
 
-            tileData.transform = tmp;
+            tileData.transform = matrix;
 
             tileData.flags = TileFlags.LockTransform;
         }
@@ -107,9 +107,9 @@ public class SmartTile : TileBase
         {
             tileData.sprite = TopCorner;
 
-            tmp.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
+            matrix.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
 
-            tileData.transform = tmp;
+            tileData.transform = matrix;
 
             tileData.flags = TileFlags.LockTransform;
         }
@@ -121,9 +121,9 @@ public class SmartTile : TileBase
         {
             tileData.sprite = BottomCorner;
 
-            tmp.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
+            matrix.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
 
-            tileData.transform = tmp;
+            tileData.transform = matrix;
 
             tileData.flags = TileFlags.LockTransform;
         }
@@ -139,9 +139,9 @@ public class SmartTile : TileBase
         {
             tileData.sprite = Side;
 
-            tmp.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
+            matrix.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
 
-            tileData.transform = tmp;
+            tileData.transform = matrix;
         }
         else if (Bottom && IsOpen(Vector3Int.down))
         {
@@ -159,9 +159,9 @@ public class SmartTile : TileBase
         {
             tileData.sprite = DoubleInnerCorner;
 
-            tmp.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
+            matrix.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
 
-            tileData.transform = tmp;
+            tileData.transform = matrix;
         }
         else if (DoubleInnerTopCorner && IsOpen(new Vector3Int(1, -1, 0)) && IsOpen(new Vector3Int(-1, -1, 0)))
         {
@@ -175,9 +175,9 @@ public class SmartTile : TileBase
         {
             tileData.sprite = TopInnerCorner;
 
-            tmp.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
+            matrix.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
 
-            tileData.transform = tmp;
+            tileData.transform = matrix;
         }
         else if (BottomInnerCorner && IsOpen(new Vector3Int(1, 1, 0)))
         {
@@ -187,9 +187,9 @@ public class SmartTile : TileBase
         {
             tileData.sprite = BottomInnerCorner;
 
-            tmp.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
+            matrix.SetTRS(Vector3.zero, Quaternion.Euler(0, 180, 0), Vector3.one);
 
-            tileData.transform = tmp;
+            tileData.transform = matrix;
         }
         else
         {

@@ -62,10 +62,10 @@ public class Smashable : Mobile
     {
         var gib = Instantiate(Gibs[Random.Range(0, Gibs.Length)]);
         // A 0–0.5 offset raises the spawn by up to 0.15 and steepens the launch.
-        var direction = Random.value * 0.5f;
-        gib.transform.position = transform.position + new Vector3(0, direction * 0.3f);
+        var offset = Random.value * 0.5f;
+        gib.transform.position = transform.position + new Vector3(0, offset * 0.3f);
         var force = Mathf.Abs(directionAndForce);
-        gib.Direction = new Vector2(2 + force - direction * 2, 5.5f + force + direction * 2) * Random.Range(0.8f, 1.2f);
+        gib.Direction = new Vector2(2 + force - offset * 2, 5.5f + force + offset * 2) * Random.Range(0.8f, 1.2f);
         // The gib faces against the hit's signed direction.
         gib.transform.SetForward(-directionAndForce);
     }

@@ -37,10 +37,10 @@ namespace ObjectPooling
                 g.SetActive(true);
                 return g;
             }
-            GameObject gg = Instantiate(prefab);
-            gg.transform.SetParent(transform);
-            used.Add(gg);
-            return gg;
+            GameObject created = Instantiate(prefab);
+            created.transform.SetParent(transform);
+            used.Add(created);
+            return created;
         }
         /// <summary>
         /// Only objects from this pool's Create are accepted; a second dispose of the same object
