@@ -22,14 +22,14 @@ public class AreaEnemy : MonoBehaviour
     private void Start()
     {
         // Difficulty 1 allows one enemy at a time and never forces a spawn.
-        if (Difficulty.Value == 1)
+        if (Difficulty.Value == (int)DifficultyLevel.Easy)
         {
             Limit = 1;
             Minimum = 0;
         }
         // Difficulty 1 stretches the delay by 1.25; other values shorten it to 0.85 of the set
         // value.
-        averageDelay *= Difficulty.Value == 1 ? 1.25f : 0.85f;
+        averageDelay *= Difficulty.Value == (int)DifficultyLevel.Easy ? 1.25f : 0.85f;
         gameObject.layer = LayerMask.NameToLayer("Pickups");
     }
 

@@ -122,7 +122,7 @@ public class Blob : MobileEnemy
         // idle minimum.
         if (DeltaY < 0.5f && DistanceToPlayer < 1)
         {
-            if (Difficulty.Value == 2 && UnityEngine.Random.value < 0.5f)
+            if (Difficulty.Value == (int)DifficultyLevel.Hard && UnityEngine.Random.value < 0.5f)
             {
                 EnterState(S_QuickAttack);
                 return;
@@ -141,7 +141,7 @@ public class Blob : MobileEnemy
             
             // The chance is 0.4 + 0.2 = 0.6, checked only after the 30% small-jump roll has
             // failed.
-            if (Difficulty.Value == 2 && DeltaY < 0.5f && UnityEngine.Random.value < 0.4f + 0.2f)
+            if (Difficulty.Value == (int)DifficultyLevel.Hard && DeltaY < 0.5f && UnityEngine.Random.value < 0.4f + 0.2f)
             {
                 if (DistanceToPlayer < 2 || InterceptDistance(0.4f) < 2)
                 {

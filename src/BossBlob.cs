@@ -35,7 +35,7 @@ public class BossBlob : MobileEnemy
             }
             LookAtPlayer = true;
             // Coroutines set cooldown themselves, so branches that start one don't reset it here.
-            if (Difficulty.Value == 2 && UnityEngine.Random.value < 0.5f && Health.HPPercent < 0.8f && chargeCooldown < 0)
+            if (Difficulty.Value == (int)DifficultyLevel.Hard && UnityEngine.Random.value < 0.5f && Health.HPPercent < 0.8f && chargeCooldown < 0)
                 StartCoroutine(ShockWave());
             else if (UnityEngine.Random.value < DeltaX * 0.15f)
             {

@@ -12,9 +12,9 @@ public class Difficulty
             if (_value == 0)
             {
                 _value = PlayerPrefs.GetInt("difficulty");
-                if (_value < 1 || _value > 2)
+                if (_value < (int)DifficultyLevel.Easy || _value > (int)DifficultyLevel.Hard)
                 {
-                    _value = 1;
+                    _value = (int)DifficultyLevel.Easy;
                 }
             }
 

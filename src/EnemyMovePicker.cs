@@ -50,7 +50,7 @@ public class EnemyMovePicker : MonoBehaviour
 
         List<MoveOption> opts = new List<MoveOption>(MovementOptions);
         // Difficulty 1 adds the easy moves; any other value adds the hard ones.
-        opts.AddRange(Difficulty.Value == 1 ? EasyOptions: HardOptions);
+        opts.AddRange(Difficulty.Value == (int)DifficultyLevel.Easy ? EasyOptions: HardOptions);
         MovementOptions = opts.ToArray();
     }
 

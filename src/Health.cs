@@ -26,7 +26,7 @@ public class Health : MonoBehaviour
     {
         // Easy difficulty scales MaxHP once in Start, for example 1000 * 0.5 = 500. Any Loss
         // applied before Start is measured against the unscaled value.
-        if (Difficulty.Value == 1)
+        if (Difficulty.Value == (int)DifficultyLevel.Easy)
             MaxHP = Mathf.RoundToInt(MaxHP * EasyMultiplier);
     }
 

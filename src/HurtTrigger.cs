@@ -8,7 +8,7 @@ public class HurtTrigger : MonoBehaviour
     /// On Easy the damage is scaled and rounded, for example 100 * 0.5 = 50. The default multiplier
     /// of 1 leaves it unchanged.
     /// </summary>
-    int Damage => Difficulty.Value == 1 ? Mathf.RoundToInt(damage * EasyMultiplier) : damage;
+    int Damage => Difficulty.Value == (int)DifficultyLevel.Easy ? Mathf.RoundToInt(damage * EasyMultiplier) : damage;
     [Range(0, 1)]
     public float EasyMultiplier = 1;
     public int stun = 10;

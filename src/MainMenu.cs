@@ -39,14 +39,14 @@ public class MainMenu : MonoBehaviour
     {
         // Difficulty 1 is normal and HardMode sets 2. Both load the chosen stage with the same "1"
         // argument.
-        Difficulty.Value = 1;
+        Difficulty.Value = (int)DifficultyLevel.Easy;
 
         SceneTransitionManager.Instance.StartTransition(GetStage(), "1");
     }
 
     public void HardMode()
     {
-        Difficulty.Value = 2;
+        Difficulty.Value = (int)DifficultyLevel.Hard;
 
         SceneTransitionManager.Instance.StartTransition(GetStage(), "1");
     }

@@ -9,7 +9,7 @@ public class MoveOption : ScriptableObject
     /// <summary>
     /// On difficulty 1 the easy variant replaces the pattern when one is set.
     /// </summary>
-    public AttackPattern GetMove => (EasyVariant != null && Difficulty.Value == 1) ? EasyVariant : AttackPattern;
+    public AttackPattern GetMove => (EasyVariant != null && Difficulty.Value == (int)DifficultyLevel.Easy) ? EasyVariant : AttackPattern;
 
     public float reach;
     public float minimumRange;

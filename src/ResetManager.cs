@@ -42,7 +42,7 @@ public class ResetManager : MonoBehaviour
             return;
         }
         // Only difficulty 2 makes a soft reset cost health; the hit still stuns for 150 frames.
-        int damage = Difficulty.Value == 2 ? 2 : 0;
+        int damage = Difficulty.Value == (int)DifficultyLevel.Hard ? 2 : 0;
         var health = Player.GetComponent<Health>();
         AttackData ad = new AttackData()
         {

@@ -160,7 +160,7 @@ public class WolfAI : MonoBehaviour
         mobile.HMomentum = 0;
         GetComponent<Animator>().SetTrigger("Spot");
         // On difficulty 1 the pause before committing doubles from 0.4 to 0.8 seconds.
-        yield return new WaitForSeconds(Difficulty.Value == 1 ? 0.8f : 0.4f);
+        yield return new WaitForSeconds(Difficulty.Value == (int)DifficultyLevel.Easy ? 0.8f : 0.4f);
         // Attacks only if the player is still visible after the pause.
         if (GetComponent<Sentry>().CanSee(PlayerPosition))
         {
